@@ -346,9 +346,8 @@ public class GP_MainManager : MonoBehaviour
         {
             Debug.Log("스코어 정상 등록 완료");
         });
-        // myDataSnapshot = myData copies only a reference if PlayerInfo is a class, in which case
-        // a rollback does not undo changes.
-        myDataSnapshot = myData;
+        // The snapshot is a copy, so a rollback after a failed save undoes the changes below.
+        myDataSnapshot = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(myData));
         // The long score is cast to int to compare with and store as highScore.
         if (myData.highScore < (int)score)
         {
@@ -412,14 +411,14 @@ public class GP_MainManager : MonoBehaviour
     {
         // The purchase and upgrade methods take a signed amount that is added to gold, so a cost
         // is passed as a negative number.
-        myDataSnapshot = myData;
+        myDataSnapshot = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(myData));
         myData.gold = myData.gold + goldAmount;
         savePlayerData();
     }
 
     public void playerBuyCharUpdate(int charIndex, int goldAmount)
     {
-        myDataSnapshot = myData;
+        myDataSnapshot = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(myData));
         myData.charList.Add(charIndex);
         myData.charList.Sort();
         myData.gold = myData.gold + goldAmount;
@@ -429,7 +428,7 @@ public class GP_MainManager : MonoBehaviour
 
     public void playerBuyWeaponUpdate(int weaponIndex, int goldAmount)
     {
-        myDataSnapshot = myData;
+        myDataSnapshot = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(myData));
         myData.weaponList.Add(weaponIndex);
         myData.weaponList.Sort();
         myData.gold = myData.gold + goldAmount;
@@ -438,7 +437,7 @@ public class GP_MainManager : MonoBehaviour
 
     public void playerBuyEffectUpdate(int effectIndex, int goldAmount)
     {
-        myDataSnapshot = myData;
+        myDataSnapshot = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(myData));
         myData.effectList.Add(effectIndex);
         myData.effectList.Sort();
         myData.gold = myData.gold + goldAmount;
@@ -453,7 +452,7 @@ public class GP_MainManager : MonoBehaviour
         // The input blocker stays up until postNetworkProcess clears it.
         GP_MainManager.Instance.setLoadingState(true);
 
-        myDataSnapshot = myData;
+        myDataSnapshot = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(myData));
 
         switch (statIndex)
         {

@@ -292,6 +292,7 @@ public class GP_MainManager : MonoBehaviour
     public void initPlayerInfo()
     {
         this.myData = new PlayerInfo();
+        myDataSnapshot = myData;
         // Saving reports through postNetworkProcess, so during login this also moves to the start
         // scene.
         savePlayerData();

@@ -44,7 +44,6 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
     }
 
     public class Renderer : Component

@@ -149,7 +149,7 @@ namespace UnityEngine
         public static IReadOnlyList<GameObject> Objects { get { return objects; } }
 
         /// <summary>Makes a prefab template: not live, so nothing runs on it and no search finds it.</summary>
-        public static void MakeTemplate(GameObject go)
+        internal static void MakeTemplate(GameObject go)
         {
             go.template = true;
             objects.Remove(go);

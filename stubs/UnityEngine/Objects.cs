@@ -31,8 +31,6 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) { return o != null; }
 
-        public override string ToString() { return name; }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return Instantiate(original, null);
@@ -116,8 +114,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool kept, template, activeFlag = true;
         public Transform transform { get; private set; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] componentTypes)
         {

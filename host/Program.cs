@@ -131,8 +131,11 @@ public static class Host
             output.Append('\n');
         }
         foreach (GameObject go in Engine.Objects)
-            if (go.GetComponent<AudioSource>() != null && go.GetComponent<AudioSource>().isPlaying)
+        {
+            AudioSource source = go.GetComponent<AudioSource>();
+            if (source != null && source.isPlaying)
                 output.Append("sound " + go.name + "\n");
+        }
         return output.ToString();
     }
 

@@ -82,7 +82,7 @@ namespace UnityEngine
                 foreach (Coroutine co in b.coroutines.ToArray())
                     if (!b.IsDestroyed && b.gameObject.activeInHierarchy && b.coroutines.Contains(co)
                         && co.lastFrame != frameCount && Time.preciseTime >= co.resumeAt - 1e-6)
-                        Run(() => b.Advance(co));
+                        Guarded(() => b.Advance(co));
             foreach (var due in invokes.Where(i => Time.preciseTime >= i.at - 1e-6).ToArray())
             {
                 invokes.Remove(due);
@@ -108,27 +108,28 @@ namespace UnityEngine
                 Step();
         }
 
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
+        /// <summary>The named method, private ones of base classes too; looked up once a type.</summary>
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            for (; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+            if (methods.TryGetValue((type, name), out MethodInfo found))
+                return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(x => x.Name == name);
-                if (m != null)
-                    return m;
-            }
-            return null;
+            return methods[(type, name)] = found;
         }
 
         internal static void Call(MonoBehaviour target, string method, params object[] args)
         {
             MethodInfo m = FindMethod(target.GetType(), method);
             if (m != null)
-                Run(() => m.Invoke(target, m.GetParameters().Length == 0 ? null : args));
+                Guarded(() => m.Invoke(target, m.GetParameters().Length == 0 ? null : args));
         }
 
         /// <summary>An error in one script is logged and the frame goes on, as in the engine.</summary>
-        static void Run(Action action)
+        static void Guarded(Action action)
         {
             try
             {
@@ -233,7 +234,6 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in Engine.objects.ToArray())
                 if (go.transform.parent == null && !go.kept)
                     go.DestroyNow(true);
-            Engine.behaviours.RemoveAll(b => b.IsDestroyed);
             builders[sceneName]();
             activeScene = sceneName;
             Engine.WakePending();

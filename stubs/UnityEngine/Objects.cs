@@ -183,7 +183,7 @@ namespace UnityEngine
 
         static void Collect<T>(GameObject go, List<T> found)
         {
-            found.AddRange(go.components.Where(c => !c.destroyedSelf).OfType<T>());
+            found.AddRange(go.GetComponents<T>());
             foreach (Transform child in go.transform.children)
                 Collect(child.gameObject, found);
         }

@@ -113,19 +113,23 @@ public static class Host
         return arg;
     }
 
-    /// <summary>The scene, each active object with a Text, Image or Button, and the sounds playing.</summary>
+    /// <summary>The scene, each active object with a Text, Image or Button or made from a prefab, and the sounds playing.</summary>
     public static string Show()
     {
         var output = new StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
         foreach (GameObject go in Engine.Objects.Where(o => o.activeInHierarchy))
         {
             Text text = go.GetComponent<Text>();
+            Image image = go.GetComponent<Image>();
             Button button = go.GetComponent<Button>();
-            if (text == null && button == null && go.GetComponent<Image>() == null)
+            bool prefab = go.name.EndsWith("(Clone)") && !(go.transform is RectTransform);
+            if (text == null && button == null && image == null && !prefab)
                 continue;
             output.Append(Path(go.transform));
             if (text != null)
                 output.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+            if (image != null && image.fillAmount < 1f)
+                output.Append(" (fill " + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) + ")");
             if (button != null && !button.interactable)
                 output.Append(" (not interactable)");
             output.Append('\n');

@@ -68,7 +68,11 @@ public static class Scenes
         manager.systemTextRoot = (RectTransform)Make("System Text", canvas, true, true).transform;
         manager.UNITY_ADS_MANAGER = Make("UNITY_ADS_MANAGER", main.transform).AddComponent<UnityAdsHelper>();
         foreach (string sound in Sounds)
-            Make(sound, main.transform).AddComponent<AudioSource>();
+        {
+            var source = Make(sound, main.transform).AddComponent<AudioSource>();
+            source.clip = new AudioClip { name = sound, length = 1f };
+            source.loop = sound.Contains("BGM");
+        }
     }
 
     public static void Register()
@@ -93,6 +97,10 @@ public static class Scenes
         Transform canvas = Make("Lobby Canvas", null, true, true).transform;
         lobby.goldAmount = Label("Gold", canvas);
         lobby.PlayerRoot = Make("Player Root", null).transform;
+        GameObject ground = Make("Ground", null);
+        ground.AddComponent<BoxCollider>();
+        ground.transform.position = new Vector3(0, -1, 0);
+        ground.transform.localScale = new Vector3(20, 2, 20);
         lobby.rotateEffectRoot = Make("Effect Root", null).transform;
         lobby.Rank = Press("Rank Button", canvas);
         lobby.dialogPopup = Panel("Buy Popup", canvas, false);

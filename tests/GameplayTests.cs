@@ -240,10 +240,16 @@ public class GameplayTests : GameTest
         string bgm = "BGM_" + CurrentGame.bgmIndex;
         Assert.False(Playing("LOBBY_BGM"));
         Assert.True(Playing(bgm));
-        Jump(650, 3);
+        Do("press 540 1500", "wait 0.3", "release 540 850");
         Assert.True(Playing("SOUND_JUMP"));
+        for (int i = 0; i < 30 && CurrentGame.playerGainedCoin == 0; i++)
+            Do("wait 0.1");
         Assert.True(Playing("SOUND_COIN"));
-        Do("wait 6");
+        Do("wait 3");
+        Assert.False(Playing("SOUND_JUMP"));
+        Assert.True(Playing(bgm));
+        for (int i = 0; i < 90 && CurrentGame.playerState != State.Die; i++)
+            Do("wait 0.1");
         Assert.False(Playing(bgm));
         Assert.True(Playing("SOUND_DEAD"));
     }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's plain components and services (UnityEngine): Camera, Light, AudioSource
-// (no speaker: Play and Stop keep a flag), Animator, renderers, ParticleSystem, Sprite, Input,
+// (no speaker: it plays from Play until Stop, or to the end of a clip that does not loop), Animator, renderers, ParticleSystem, Sprite, Input,
 // Screen, Application and JsonUtility (public fields, through System.Text.Json). Own code.
 using System;
 using System.Collections.Generic;
@@ -30,11 +30,32 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
+    public class AudioClip : Object
+    {
+        /// <summary>Seconds.</summary>
+        public float length;
+    }
+
     public class AudioSource : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public AudioClip clip;
+        public bool loop;
+        bool played;
+        int playFrame;
+
+        /// <summary>Sound time is frames, not slowed by Time.timeScale.</summary>
+        public bool isPlaying
+        {
+            get { return played && clip != null && (loop || (Engine.frameCount - playFrame) * Engine.FrameTime < clip.length); }
+        }
+
+        public void Play()
+        {
+            played = true;
+            playFrame = Engine.frameCount;
+        }
+
+        public void Stop() { played = false; }
     }
 
     public class RuntimeAnimatorController : Object { }

@@ -1,7 +1,7 @@
 // Stand-in for the engine's physics (UnityEngine): bodies fall under gravity and move by their
 // velocity in scaled time; colliders are boxes scaled by their object's scale (a MeshCollider is its
 // object's unit box); a new touch runs OnCollisionEnter on both sides, and a body touching while
-// moving down stops. No friction, bounce or turning. Own code.
+// moving down stops and rests there while they touch. No friction, bounce or turning. Own code.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -69,7 +69,8 @@ namespace UnityEngine
             {
                 if (body.IsDestroyed || body.isKinematic || !body.gameObject.activeInHierarchy)
                     continue;
-                if (body.useGravity)
+                // A body that stopped on a collider rests on it while they touch.
+                if (body.useGravity && !(body.velocity.y == 0 && body.touching.Any(c => Live(c))))
                     body.velocity = body.velocity + gravity * dt;
                 body.transform.position = body.transform.position + body.velocity * dt;
                 Collider own = body.GetComponent<Collider>();

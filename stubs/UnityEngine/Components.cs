@@ -1,6 +1,7 @@
 // Stand-in for the engine's plain components and services (UnityEngine): Camera, Light, AudioSource
-// (no speaker: it plays from Play until Stop, or to the end of a clip that does not loop), Animator, renderers, ParticleSystem, Sprite, Input,
-// Screen, Application and JsonUtility (public fields, through System.Text.Json). Own code.
+// (no speaker: it plays from Play until Stop, or to the end of a clip that does not loop), Animator,
+// renderers, ParticleSystem, Sprite, Input, Screen, Application and JsonUtility (public fields,
+// through System.Text.Json). Own code.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -70,7 +70,7 @@ namespace UnityEngine
                 if (body.IsDestroyed || body.isKinematic || !body.gameObject.activeInHierarchy)
                     continue;
                 // A body that stopped on a collider rests on it while they touch.
-                if (body.useGravity && !(body.velocity.y == 0 && body.touching.Any(c => Live(c))))
+                if (body.useGravity && !(body.velocity.y == 0 && body.touching.Any(Live)))
                     body.velocity = body.velocity + gravity * dt;
                 body.transform.position = body.transform.position + body.velocity * dt;
                 Collider own = body.GetComponent<Collider>();

@@ -148,8 +148,9 @@ public class GP_GameManager : MonoBehaviour {
                 else
                 {
                     AdButton_Retry.interactable = false;
-                    // Neither continue option is available, so the call recurses at once. The flag
-                    // is now set, so it goes straight to results.
+                    // Neither continue option is available, so the countdown stops and the call
+                    // recurses at once. The flag is now set, so it goes straight to results.
+                    StopCoroutine(coContinueTimer);
                     SetCountinueMode();
                 }
             }
@@ -596,6 +597,9 @@ public class GP_GameManager : MonoBehaviour {
         // The player is unparented before the platform's explosion can destroy it along with the
         // player.
         player.transform.parent = null;
+        // An enemy on the platform stops charging, so its next shot can't kill the player again.
+        if (enemyMgr != null)
+            enemyMgr.StopAllCoroutines();
         player.setPlayerDie();
     }
 

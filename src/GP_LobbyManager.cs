@@ -444,9 +444,10 @@ public class GP_LobbyManager : MonoBehaviour {
             defUpgrade[i].transform.GetChild(0).GetComponent<Image>().color = Color.white;
         }
 
-        // Parks the selection marker off-screen and clears the selection, so doUpgrade sends index
-        // 0 until a button is clicked again.
+        // Parks the selection marker off-screen and clears the selection, and the upgrade button
+        // stays hidden until a button is clicked again.
         pressedButtonImg.transform.position = new Vector3(-1000f, -1000f, -1000f);
+        doUpgradeButton.SetActive(false);
         selectedUpgradeIndex = 0;
         selectedUpgradeLv = 0;
 

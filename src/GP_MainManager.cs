@@ -110,14 +110,14 @@ public class GP_MainManager : MonoBehaviour
             Debug.Log(">>> " + file_read_txt);
             PlayerInfo _info = JsonUtility.FromJson<PlayerInfo>(file_read_txt);
             setPlayerInfo(_info);
+            postNetworkProcess(true);
         }
         else
         {
             Debug.Log("CANNOT FIND SAVED DATA, Initializing...");
+            // A missing file ends login with fresh default data through the save's own report.
             initPlayerInfo();
         }
-        // Always reports success, so a missing file still ends login with fresh default data.
-        postNetworkProcess(true);
     }
 
     public void savePlayerData()
@@ -180,7 +180,7 @@ public class GP_MainManager : MonoBehaviour
         if(bSave)
         {
             // On a conflict the copy with the longest playtime wins, and the playtime written is
-            // the time of day at save, so a later hour of the day counts as the longer one.
+            // the UTC clock time at save, so the newer save counts as the longer one.
             _client.OpenWithAutomaticConflictResolution(filename, DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime, GPGS_OnSavedGameOpenedToSave);
         }
         else
@@ -192,15 +192,13 @@ public class GP_MainManager : MonoBehaviour
     {
         if (status == SavedGameRequestStatus.Success)
         {
-            GPGS_SaveGame(game, JsonUtility.ToJson(myData), System.DateTime.Now.TimeOfDay);
+            GPGS_SaveGame(game, JsonUtility.ToJson(myData), new System.TimeSpan(System.DateTime.UtcNow.Ticks));
         }
         else
         {
             Debug.Log("OnSavedGameOpenedToSave, 파일 오픈 실패");
-            // The data is still written locally, but the failure report below restores
-            // myDataSnapshot into myData in memory.
+            // The data is written locally instead, and the local write reports the result.
             OTHER_saveToLocal();
-            postNetworkProcess(false);
 
         }
 
@@ -341,11 +339,13 @@ public class GP_MainManager : MonoBehaviour
     public void updateHighScore(long score)
     {
         string boardID = "LEADERBOARD_ID_PLACEHOLDER";
-        // The score is sent whether or not it beats the stored best; the callback logs the same
-        // message on failure too.
+        // The score is sent whether or not it beats the stored best.
         Social.ReportScore(score, boardID, (bool success) =>
         {
-            Debug.Log("스코어 정상 등록 완료");
+            if (success)
+                Debug.Log("스코어 정상 등록 완료");
+            else
+                Debug.Log("스코어 등록 실패");
         });
         // The snapshot is a copy, so a rollback after a failed save undoes the changes below.
         myDataSnapshot = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(myData));

@@ -134,6 +134,22 @@ public class GameplayTests : GameTest
     }
 
     [Fact]
+    public void Death_GearTimerWithEnemyOnGear_EnemyStopsAndContinueStaysOpen()
+    {
+        GP_GameManager game = Game(new PlayerInfo { stat_shieldLv = 4 });
+        Jump();
+        Jump();
+        Jump(650, 2.2f);
+        Assert.Equal(State.Attack, game.playerState);
+        for (int i = 0; i < 60 && game.playerState != State.Die; i++)
+            Do("wait 0.1");
+        Assert.Equal(State.Die, game.playerState);
+        Do("wait 1");
+        Assert.True(game.gameoverPanel.activeSelf);
+        Assert.False(game.resultPanel.activeSelf);
+    }
+
+    [Fact]
     public void Death_ShortJumpFallsToTheFloor()
     {
         GP_GameManager game = Game();
@@ -172,6 +188,21 @@ public class GameplayTests : GameTest
         Assert.Equal(0, Record.gold);
         Do("wait 6");
         Assert.True(game.resultPanel.activeSelf);
+    }
+
+    [Fact]
+    public void Continue_NoOptionReady_GoesToResultsOnce_CoinsBankedOnce()
+    {
+        GP_GameManager game = Game(new PlayerInfo { gold = 10 });
+        game.playerGainedCoin = 5;
+        Advertisement.initialized = false;
+        Do("wait 6");
+        Assert.True(game.resultPanel.activeSelf);
+        Assert.False(game.gameoverPanel.activeSelf);
+        Assert.Equal(15, Record.gold);
+        Do("wait 6");
+        Assert.Equal(15, Record.gold);
+        Assert.Equal(15, CloudRecord.gold);
     }
 
     [Fact]

@@ -69,14 +69,15 @@ public class BootAndRecordTests : GameTest
     }
 
     [Fact]
-    public void Record_SaveFailing_RollsBackInMemoryAndDropsBlocker()
+    public void Record_CloudSaveFailing_SavesLocallyKeepsChangeAndDropsBlocker()
     {
-        Lobby(new PlayerInfo { gold = 500 });
+        GP_LobbyManager lobby = Lobby(new PlayerInfo { gold = 500 });
         Directory.Delete(Path.Combine(dataPath, "cloud"), true);
         File.WriteAllText(Path.Combine(dataPath, "cloud"), "not a folder");
         Do("click openUpGradePopup", "click OnClickUpgradeButton JUMP_1", "click doUpgrade");
-        Assert.Equal(500, Record.gold);
-        Assert.Equal(0, Record.stat_jumpLv);
+        Assert.Equal(400, Record.gold);
+        Assert.Equal(1, Record.stat_jumpLv);
+        Assert.Equal("400", lobby.goldAmount.text);
         Assert.False(GP_MainManager.Instance.BLOCKER.gameObject.activeSelf);
         PlayerInfo local = JsonUtility.FromJson<PlayerInfo>(File.ReadAllText(Path.Combine(dataPath, "Saves", "data.json")));
         Assert.Equal(400, local.gold);
@@ -187,6 +188,14 @@ public class LobbyTests : GameTest
         Assert.Same(lobby.greenButtonImg, lobby.jumpUpgrade[0].image.sprite);
         Assert.Equal(Color.white, lobby.jumpUpgrade[0].transform.GetChild(0).GetComponent<Image>().color);
         Assert.Equal("50", lobby.goldAmount.text);
+    }
+
+    [Fact]
+    public void Upgrade_ReopenedPopup_HidesUpgradeButtonUntilALevelIsChosen()
+    {
+        GP_LobbyManager lobby = Lobby(new PlayerInfo { gold = 150 });
+        Do("click openUpGradePopup", "click OnClickUpgradeButton JUMP_1", "click closeDialog", "click openUpGradePopup");
+        Assert.False(lobby.doUpgradeButton.activeSelf);
     }
 
     [Fact]

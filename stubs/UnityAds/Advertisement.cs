@@ -1,6 +1,6 @@
 // Stand-in for the Unity Ads service (UnityEngine.Advertisements), which is not rebuilt: a placement
-// is ready once initialized, and Show answers at once with Finished (the ad was watched), or with the
-// result that a test set for the next show. Own code.
+// is ready once initialized (a test may set it unready), and Show answers at once with Finished (the
+// ad was watched), or with the result that a test set for the next show. Own code.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -14,7 +14,8 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        static bool initialized;
+        /// <summary>Test side: false leaves every placement not ready until the next Initialize.</summary>
+        public static bool initialized;
 
         /// <summary>Test side: the result of the next Show, once.</summary>
         public static ShowResult? nextResult;

@@ -135,7 +135,7 @@ public class GP_EnemyManager : MonoBehaviour {
 		iTween.ShakePosition (Camera.main.gameObject, Vector3.one, 0.5f);
 
 		if (player != null) {
-			GameObject cloneBoom = (GameObject)
+			GameObject cloneBoom = 
 				Instantiate (Resources.Load ("Prefab/FX/GP_FX_ENEMY_SHOT_0") as GameObject);
 			cloneBoom.transform.position = new Vector3 (player.transform.position.x, player.transform.position.y + 3, player.transform.position.z);
 			Destroy (cloneBoom, cloneBoom.GetComponent<ParticleSystem> ().main.duration);

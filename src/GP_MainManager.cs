@@ -496,7 +496,7 @@ public class GP_MainManager : MonoBehaviour
         }
         else
         {
-            GameObject temp = (GameObject)Instantiate(Resources.Load("Prefab/UI/ERRORTEXT") as GameObject, systemTextRoot);
+            GameObject temp = Instantiate(Resources.Load("Prefab/UI/ERRORTEXT") as GameObject, systemTextRoot);
             temp.GetComponentInChildren<Text>().text = "YOU DON'T HAVE ENOUGH MONEY";
             iTween.ColorTo(temp, Color.clear, 5f);
             // The object is destroyed after 1 s, before the 5 s fade can finish.

@@ -38,7 +38,7 @@ public class GP_ObjectMaker : MonoBehaviour
                 tempRadius = Random.Range(0, (transform.localScale.z / 3));
                 tempAngle = Random.Range(0, (Mathf.PI * 2));
                 // EnemyIndex selects the prefab Enemy_<index>; maxEnemy is not read here.
-                GameObject EnemyObject = (GameObject)Instantiate(Resources.Load("Prefab/Enemy/Enemy_" + EnemyIndex) as GameObject);
+                GameObject EnemyObject = Instantiate(Resources.Load("Prefab/Enemy/Enemy_" + EnemyIndex) as GameObject);
                 EnemyObject.transform.parent = transform.parent;
                 EnemyObject.transform.localPosition = new Vector3(tempRadius * Mathf.Cos(tempAngle), 7f, tempRadius * Mathf.Sin(tempAngle));
                 EnemyObject.transform.localScale = Vector3.one * .5f;
@@ -47,7 +47,7 @@ public class GP_ObjectMaker : MonoBehaviour
             case ObjectType.Gold:
                 tempRadius = 0;
                 tempAngle = 0;
-                GameObject GoldObject = (GameObject)Instantiate(Resources.Load("Prefab/Enemy/COIN") as GameObject);
+                GameObject GoldObject = Instantiate(Resources.Load("Prefab/Enemy/COIN") as GameObject);
                 GoldObject.transform.parent = transform.parent;
                 GoldObject.transform.localPosition = new Vector3(0, 7f, 0);
                 GoldObject.transform.localScale = Vector3.one * .5f;
@@ -56,7 +56,7 @@ public class GP_ObjectMaker : MonoBehaviour
             case ObjectType.Item:
                 tempRadius = 0;
                 tempAngle = 0;
-                GameObject ITEMObject = (GameObject)Instantiate(Resources.Load("Prefab/Enemy/SHIELD") as GameObject);
+                GameObject ITEMObject = Instantiate(Resources.Load("Prefab/Enemy/SHIELD") as GameObject);
                 ITEMObject.transform.parent = transform.parent;
                 ITEMObject.transform.localPosition = new Vector3(0, 7f, 0);
                 ITEMObject.transform.localScale = Vector3.one * .5f;

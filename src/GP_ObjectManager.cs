@@ -22,7 +22,7 @@ public class GP_ObjectManager : MonoBehaviour
     public void getCoin()
     {
         Debug.Log("GET COIN UPDATE ROUTINE2");
-        GameObject fxObject = (GameObject)Instantiate(Resources.Load("Prefab/FX/GP_FX_ENEMY_DESTROY") as GameObject);
+        GameObject fxObject = Instantiate(Resources.Load("Prefab/FX/GP_FX_ENEMY_DESTROY") as GameObject);
         fxObject.transform.position = new Vector3(this.transform.position.x, this.transform.position.y + 3f, this.transform.position.z);
         // The effect is removed after one cycle of its particle system; the prefab must have a
         // ParticleSystem at the root.
@@ -34,7 +34,7 @@ public class GP_ObjectManager : MonoBehaviour
     public void getShield()
     {
         Debug.Log("GET SHIELD UPDATE ROUTINE2");
-        GameObject fxObject = (GameObject)Instantiate(Resources.Load("Prefab/FX/GP_FX_SHIELD_DESTROY") as GameObject);
+        GameObject fxObject = Instantiate(Resources.Load("Prefab/FX/GP_FX_SHIELD_DESTROY") as GameObject);
         fxObject.transform.position = new Vector3(this.transform.position.x, this.transform.position.y + 3f, this.transform.position.z);
         Destroy(fxObject, fxObject.GetComponent<ParticleSystem>().main.duration);
         iTween.ShakePosition(Camera.main.gameObject, Vector3.one / 10f, 0.2f);

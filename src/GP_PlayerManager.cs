@@ -25,7 +25,7 @@ public class GP_PlayerManager : MonoBehaviour
         {
             // The same weapon from myData.weaponIndex is created once in each hand that is
             // assigned.
-            GameObject WeaponPrefab = (GameObject)Instantiate(Resources.Load("Prefab/Item/WEAPON_" + GP_MainManager.Instance.myData.weaponIndex) as GameObject);
+            GameObject WeaponPrefab = Instantiate(Resources.Load("Prefab/Item/WEAPON_" + GP_MainManager.Instance.myData.weaponIndex) as GameObject);
             WeaponPrefab.transform.parent = leftHand;
             WeaponPrefab.transform.localScale = Vector3.one * .4f;
             WeaponPrefab.transform.localPosition = Vector3.zero;
@@ -33,7 +33,7 @@ public class GP_PlayerManager : MonoBehaviour
         }
         if (rightHand != null)
         {
-            GameObject WeaponPrefab = (GameObject)Instantiate(Resources.Load("Prefab/Item/WEAPON_" + GP_MainManager.Instance.myData.weaponIndex) as GameObject);
+            GameObject WeaponPrefab = Instantiate(Resources.Load("Prefab/Item/WEAPON_" + GP_MainManager.Instance.myData.weaponIndex) as GameObject);
             WeaponPrefab.transform.parent = rightHand;
             WeaponPrefab.transform.localScale = Vector3.one * .4f;
             WeaponPrefab.transform.localPosition = Vector3.zero;
@@ -78,7 +78,7 @@ public class GP_PlayerManager : MonoBehaviour
         {
             // The prefab is chosen by amount, SHIELD_<n>, so one prefab must exist for each
             // possible shield count.
-            playerShield = (GameObject)Instantiate(Resources.Load("Prefab/SHIELD_" + shieldAmount) as GameObject, transform);
+            playerShield = Instantiate(Resources.Load("Prefab/SHIELD_" + shieldAmount) as GameObject, transform);
             playerShield.transform.localPosition = new Vector3(0, 8f, 0);
             playerShield.transform.localEulerAngles = new Vector3(0, 270, 0);
         }
@@ -86,7 +86,7 @@ public class GP_PlayerManager : MonoBehaviour
 
     public void playerTrailMaker()
     {
-        playerTrail = (GameObject)Instantiate(Resources.Load("Prefab/TrailRenderer/TrailItem_" + GP_MainManager.Instance.myData.effectIndex) as GameObject, transform);
+        playerTrail = Instantiate(Resources.Load("Prefab/TrailRenderer/TrailItem_" + GP_MainManager.Instance.myData.effectIndex) as GameObject, transform);
         playerTrail.transform.localPosition = Vector3.zero;
         playerTrail.transform.localScale = Vector3.one;
         playerTrail.GetComponent<TrailRenderer>().time = 1f;
@@ -170,7 +170,7 @@ public class GP_PlayerManager : MonoBehaviour
         // This stops every coroutine on the game manager, including the gear timer, before
         // continue mode starts.
         gm.StopAllCoroutines();
-        GameObject fxObject = (GameObject)Instantiate(Resources.Load("Prefab/FX/GP_FX_PLAYER_DESTROY") as GameObject);
+        GameObject fxObject = Instantiate(Resources.Load("Prefab/FX/GP_FX_PLAYER_DESTROY") as GameObject);
         fxObject.transform.position = new Vector3(this.transform.position.x, this.transform.position.y + 3f, this.transform.position.z);
         Destroy(fxObject, fxObject.GetComponent<ParticleSystem>().main.duration);
 

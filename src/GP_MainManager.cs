@@ -89,7 +89,9 @@ public class GP_MainManager : MonoBehaviour
         // The first network result while mainState is login moves on to S10_StartScene; see
         // postNetworkProcess.
         changeScene("S01_LoginScene");
-    }    public void setPlayerInfo(PlayerInfo _data)
+    }
+
+    public void setPlayerInfo(PlayerInfo _data)
     {
         myData = _data;
 

@@ -9,9 +9,12 @@ public class GP_PlayerManager : MonoBehaviour
 {
     [HideInInspector]
     public GP_GameManager gm;
-    [HideInInspector]    public Rigidbody playerRigidbody;
-    [HideInInspector]    public BoxCollider playerCC;
-    [HideInInspector]    public GameObject playerGround, playerTrail, playerShield;
+    [HideInInspector]
+    public Rigidbody playerRigidbody;
+    [HideInInspector]
+    public BoxCollider playerCC;
+    [HideInInspector]
+    public GameObject playerGround, playerTrail, playerShield;
     public Transform leftHand, rightHand;
 
     void Awake()

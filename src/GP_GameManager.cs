@@ -779,10 +779,10 @@ public class GP_GameManager : MonoBehaviour {
             // the shards.
             collider.enabled = false;
             Rigidbody rigidbody = explodeObject.GetComponent<Rigidbody>();
-            bool rigidbodyEnabled = false;
+            bool rigidbodyKinematic = false;
             if (rigidbody != null)
             {
-                rigidbodyEnabled = rigidbody.isKinematic;
+                rigidbodyKinematic = rigidbody.isKinematic;
                 rigidbody.isKinematic = true;
             }
 
@@ -797,7 +797,7 @@ public class GP_GameManager : MonoBehaviour {
                     {
                         if (rigidbody != null)
                         {
-                            rigidbody.isKinematic = rigidbodyEnabled;
+                            rigidbody.isKinematic = rigidbodyKinematic;
                         }
                         collider.enabled = true;
                     });
@@ -817,10 +817,10 @@ public class GP_GameManager : MonoBehaviour {
         if (skinnedVoxelExplosion != null && realTimeBake && !skinnedVoxelExplosion.enabled)
         {
             Rigidbody rigidbody = explodeObject.GetComponent<Rigidbody>();
-            bool rigidbodyEnabled = false;
+            bool rigidbodyKinematic = false;
             if (rigidbody != null)
             {
-                rigidbodyEnabled = rigidbody.isKinematic;
+                rigidbodyKinematic = rigidbody.isKinematic;
                 rigidbody.isKinematic = true;
             }
             Collider collider = explodeObject.GetComponent<Collider>();
@@ -848,7 +848,7 @@ public class GP_GameManager : MonoBehaviour {
                         }
                         if (rigidbody != null)
                         {
-                            rigidbody.isKinematic = rigidbodyEnabled;
+                            rigidbody.isKinematic = rigidbodyKinematic;
                         }
                         collider.enabled = true;
                     });

@@ -659,12 +659,12 @@ public class GP_GameManager : MonoBehaviour {
                     {
                         // Drag length in pixels divided by 10, clamped to MAX_POWER, sets the
                         // indicator size.
-                        float temp = Vector2.Distance(Input.mousePosition, startPos) / 10f;
-                        if (temp > MAX_POWER)
+                        float tempForce = Vector2.Distance(Input.mousePosition, startPos) / 10f;
+                        if (tempForce > MAX_POWER)
                         {
-                            temp = MAX_POWER;
+                            tempForce = MAX_POWER;
                         }
-                        jumpPowerSphere.transform.localScale = new Vector3(temp, 0.1f, temp);
+                        jumpPowerSphere.transform.localScale = new Vector3(tempForce, 0.1f, tempForce);
                     }
                     else if (Input.GetMouseButtonUp(0))
                     {

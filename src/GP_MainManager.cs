@@ -498,11 +498,11 @@ public class GP_MainManager : MonoBehaviour
         }
         else
         {
-            GameObject temp = Instantiate(Resources.Load("Prefab/UI/ERRORTEXT") as GameObject, systemTextRoot);
-            temp.GetComponentInChildren<Text>().text = "YOU DON'T HAVE ENOUGH MONEY";
-            iTween.ColorTo(temp, Color.clear, 5f);
+            GameObject errorText = Instantiate(Resources.Load("Prefab/UI/ERRORTEXT") as GameObject, systemTextRoot);
+            errorText.GetComponentInChildren<Text>().text = "YOU DON'T HAVE ENOUGH MONEY";
+            iTween.ColorTo(errorText, Color.clear, 5f);
             // The object is destroyed after 1 s, before the 5 s fade can finish.
-            Destroy(temp, 1f);
+            Destroy(errorText, 1f);
             return false;
         }
     }

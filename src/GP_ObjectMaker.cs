@@ -45,8 +45,6 @@ public class GP_ObjectMaker : MonoBehaviour
                 break;
 
             case ObjectType.Gold:
-                tempRadius = 0;
-                tempAngle = 0;
                 GameObject GoldObject = Instantiate(Resources.Load("Prefab/Enemy/COIN") as GameObject);
                 GoldObject.transform.parent = transform.parent;
                 GoldObject.transform.localPosition = new Vector3(0, 7f, 0);
@@ -54,8 +52,6 @@ public class GP_ObjectMaker : MonoBehaviour
                 break;
 
             case ObjectType.Item:
-                tempRadius = 0;
-                tempAngle = 0;
                 GameObject ITEMObject = Instantiate(Resources.Load("Prefab/Enemy/SHIELD") as GameObject);
                 ITEMObject.transform.parent = transform.parent;
                 ITEMObject.transform.localPosition = new Vector3(0, 7f, 0);

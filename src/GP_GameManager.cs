@@ -356,7 +356,7 @@ public class GP_GameManager : MonoBehaviour {
         jumpPowerSphere = Instantiate(jumpPowerSpherePrefab);
         jumpPowerSphere.transform.parent = player.transform;
         jumpPowerSphere.transform.localPosition = new Vector3(0, 5, 0);
-        jumpPowerSphere.transform.localScale = new Vector3(1, 1, 1);
+        jumpPowerSphere.transform.localScale = Vector3.one;
         player.shieldMaker(playerShieldAmount);
     }
 

@@ -86,7 +86,7 @@ public class GP_LobbyManager : MonoBehaviour {
 		playerObject = Instantiate(Resources.Load("Prefab/Player/Player_" + GM.myData.charIndex) as GameObject);
 
         playerObject.transform.parent = PlayerRoot;
-        playerObject.transform.localScale = new Vector3(1, 1, 1);
+        playerObject.transform.localScale = Vector3.one;
         playerObject.transform.localEulerAngles = Vector3.zero;
         playerObject.transform.localPosition = new Vector3(0f, 5f, 0f);
     }

@@ -310,7 +310,7 @@ public class GP_MainManager : MonoBehaviour
     public IEnumerator coChangeScene(string SceneName)
     {
         loadingBackground.gameObject.SetActive(true);
-        iTween.ColorTo(loadingBackground.gameObject, new Color(1, 1, 1, 1), 0.5f);
+        iTween.ColorTo(loadingBackground.gameObject, Color.white, 0.5f);
         yield return new WaitForSeconds(0.5f);
         AsyncOperation sceneAsyncInfo = SceneManager.LoadSceneAsync(SceneName);
         // Async loading normally stops reporting near 0.9 until activation, so this loop relies on

@@ -367,7 +367,7 @@ public class GP_GameManager : MonoBehaviour {
     public void playerFindEnemy()
     {
         Transform playerParent = player.transform.parent;
-        iTween.MoveTo(Camera.main.transform.gameObject, new Vector3(0, 40, playerParent.position.z - 30f), 1f);
+        iTween.MoveTo(Camera.main.gameObject, new Vector3(0, 40, playerParent.position.z - 30f), 1f);
         for (int i = 0; i < playerParent.childCount; i++)
         {
             if (playerParent.GetChild(i).name.Contains("ENEMY"))

@@ -69,7 +69,7 @@ public class GP_LobbyManager : MonoBehaviour {
 
         // Screens shorter than a 1.6 height/width ratio reset the upgrade icons to unit scale.
         // Taller screens keep the scale set in the scene.
-        if((float)Screen.height/(float)Screen.width < 1.6f)
+        if((float)Screen.height/Screen.width < 1.6f)
             upgradeRootIcons.localScale = Vector3.one;
         goldAmount.text = GM.myData.gold.ToString("#,0");
     }
@@ -249,7 +249,7 @@ public class GP_LobbyManager : MonoBehaviour {
         GameObject fx =  Instantiate(Resources.Load("Prefab/FX/GP_FX_PLAYER_DESTROY") as GameObject);
         fx.transform.localScale = Vector3.one * 10f;
 
-        fx.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+        fx.transform.position = transform.position;
         // The FX lives exactly one particle-system duration, so the prefab must have a
         // ParticleSystem on its root.
         Destroy(fx, fx.GetComponent<ParticleSystem>().main.duration);

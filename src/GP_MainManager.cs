@@ -20,7 +20,6 @@ public class GP_MainManager : MonoBehaviour
     protected static GP_MainManager instance = null;
     static PlayGamesClientConfiguration _GPGConfig;
 
-    // Use this for initialization
     public Image loadingBackground, loadingBackgroundLight, loadingProgress, BLOCKER;
     string saveDataPath;
     public UnityAdsHelper UNITY_ADS_MANAGER;
